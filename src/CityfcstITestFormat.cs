@@ -96,11 +96,8 @@ namespace renvofen.micaps3
         //按下了符号对应的按钮，现在将该符号作为后续编辑的符号
         public void SymbolButtonClick(object sender, EventArgs e)
         {
-            // The second assignment overwrites the button ID, so the current tool is always the
-            // module name whatever button was pressed.
             SymbolButton button = sender as SymbolButton;
             GlobalRes.currentToolBarRegisterModualName = button.ID;
-            GlobalRes.currentToolBarRegisterModualName = "RENVOFEN_MICAPS3_CITYFCSTI";
         }
     }
 
@@ -799,11 +796,10 @@ int nJType;
 
         public override void SaveMicaps14(System.IO.StreamWriter sw, int state)
         {
-            // Writes a header line, then one line per point with X, Y and 0; the last point of the
-            // array is not written.
+            // Writes a header line, then one line per point with X, Y and 0.
             sw.WriteLine("由线条符号写入此行");
             PointF[] pt = (PointF[])data;
-            for (int i = 0; i < pt.Length - 1; i++)
+            for (int i = 0; i < pt.Length; i++)
             {
                 sw.WriteLine("{0} {1} {2}", pt[i].X, pt[i].Y, 0);
             }
@@ -814,7 +810,14 @@ int nJType;
 
         public override void SaveXml(StreamWriter sw)
         {
-            throw new Exception("The method or operation is not implemented.");
+            // One element with the module's XML flag, the symbol's ID and its points as "X,Y X,Y".
+            PointF[] pt = (PointF[])data;
+            sw.Write("<symbol xmlFlag=\"RENVOFEN_MICAPS3_CITYFCSTI\" GlobalMicapsID=\"{0}\" points=\"", GlobalMicapsID);
+            for (int i = 0; i < pt.Length; i++)
+            {
+                sw.Write(i == 0 ? "{0},{1}" : " {0},{1}", pt[i].X, pt[i].Y);
+            }
+            sw.WriteLine("\"/>");
         }
         #endregion
     }

@@ -2,6 +2,9 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml;
 using basic.OPENGL.Entities;
 using renvofen.micaps3;
 using Xunit;
@@ -54,6 +57,15 @@ public class ModuleTests
 
         Assert.Single(buttons);
         Assert.Equal(new object[] { "RENVOFEN_MICAPS3_CITYFCSTI_12" }, names.ToArray());
+    }
+
+    [Fact]
+    public void ButtonClickMakesItsSymbolTheCurrentTool()
+    {
+        ArrayList buttons = new ArrayList();
+        new CityfcstITestFormat().RegisterSymbol(buttons, new ArrayList());
+        typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(buttons[1], new object[] { EventArgs.Empty });
+        Assert.Equal("RENVOFEN_MICAPS3_CITYFCSTI_24", GlobalRes.currentToolBarRegisterModualName);
     }
 
     // A 200 by 200 map of lon and lat 0 to 100; the line runs along lat 50, that is y 100.
@@ -130,5 +142,36 @@ public class ModuleTests
             Assert.Equal(0, Count(bm, Color.Green, 0, 200));
             Assert.True(Count(bm, Color.Brown, 99, 101) > 100);
         }
+    }
+
+    private static String Saved(Action<StreamWriter> save)
+    {
+        using (MemoryStream stream = new MemoryStream())
+        {
+            StreamWriter sw = new StreamWriter(stream);
+            save(sw);
+            sw.Flush();
+            return System.Text.Encoding.UTF8.GetString(stream.ToArray()).TrimStart('\uFEFF');
+        }
+    }
+
+    [Fact]
+    public void SaveMicaps14WritesTheHeaderAndEveryPoint()
+    {
+        C_CityLineSymbol symbol = Symbol("RENVOFEN_MICAPS3_INTERACTIVE_CaoXian", Line, null);
+        String[] lines = Saved(sw => symbol.SaveMicaps14(sw, 0)).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+        Assert.Equal(new[] { "由线条符号写入此行", "10 50 0", "50 50 0", "90 50 0" }, lines);
+    }
+
+    [Fact]
+    public void SaveXmlWritesTheFlagTheIdAndEveryPoint()
+    {
+        C_CityLineSymbol symbol = Symbol("RENVOFEN_MICAPS3_INTERACTIVE_LengFeng", Line, null);
+        XmlDocument doc = new XmlDocument();
+        doc.LoadXml(Saved(sw => symbol.SaveXml(sw)));
+        XmlElement element = doc.DocumentElement;
+        Assert.Equal("yes", new CityfcstITestFormat().TestFormatByXmlFlag(element.GetAttribute("xmlFlag")));
+        Assert.Equal("RENVOFEN_MICAPS3_INTERACTIVE_LengFeng", element.GetAttribute("GlobalMicapsID"));
+        Assert.Equal("10,50 50,50 90,50", element.GetAttribute("points"));
     }
 }
