@@ -151,7 +151,7 @@ public class ModuleTests
             StreamWriter sw = new StreamWriter(stream);
             save(sw);
             sw.Flush();
-            return System.Text.Encoding.UTF8.GetString(stream.ToArray()).TrimStart('\uFEFF');
+            return System.Text.Encoding.UTF8.GetString(stream.ToArray());
         }
     }
 
