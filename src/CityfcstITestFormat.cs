@@ -207,7 +207,7 @@ namespace renvofen.micaps3
 
             PointF[] pts = (PointF[])data;
             int n = pts.Length;
-            Pen pen = new Pen(new SolidBrush(Color.Red));
+            Pen pen = new Pen(Color.Red);
 
             switch (GlobalMicapsID)
             {
@@ -237,7 +237,9 @@ namespace renvofen.micaps3
                         // than two points nothing is drawn.
                         if (i == n - 2)
                         {
-                            g.DrawString("35℃", new Font("宋体", 10), pen.Color, x2, y2);
+                            Font font = new Font("宋体", 10);
+                            g.DrawString("35℃", font, pen.Color, x2, y2);
+                            font.Dispose();
                         }
                     }
 
@@ -323,6 +325,7 @@ int nJType;
             }
 
             pen.Dispose();
+            m.Dispose();
             if (!onMem)
             {
                 g.ShiftX = map.ShiftX;
@@ -341,8 +344,8 @@ int nJType;
 
         /// <summary>
         /// Walks the projected polyline and returns the index of the segment holding the point at
-        /// arc length inter_len, with that point in ptr1; past the end it returns bez_i and the
-        /// last point.
+        /// arc length inter_len, with that point in ptr1; at or past the end it returns bez_i and
+        /// the last point.
         /// </summary>
         private int find_pos(float inter_len, out PointF ptr1)	//!< 根据间隔寻找贝塞尔上的点
         {
@@ -352,7 +355,7 @@ int nJType;
             len = (float)0.0;
             i = 0;
             ptr1 = new PointF();
-            while (len < inter_len)
+            while (len <= inter_len)
             {
                 if (i == bez_i)
                 {
@@ -490,6 +493,7 @@ int nJType;
                 tems[i] = data[i];
 
             pDC.FillPolygon(brush1,tems);
+            pen1.Dispose();
         }
 
         private void draw_fill_trangle(GLGraphics pDC, PointF bpt1, PointF bpt2, int pi, int pj, Color cl)
@@ -567,6 +571,7 @@ int nJType;
                 tems[i] = data[i];
 
             pDC.FillPolygon(brush1, tems);
+            pen1.Dispose();
         }
 
         private void DrawSymbolFC(GLGraphics pDC, int nType, PointF[] pdata, Color color, bool bSel, int flag)
@@ -604,6 +609,7 @@ int nJType;
                     bez_i--;
                 }
             }
+            Array.Resize(ref bez_p, nCount);
 
             if (bez_i < 2)
                 return;
@@ -728,6 +734,7 @@ int nJType;
                 if (nType == 15)	//!< 冷暖锋基线（红）
                     DrawBaseLine(pDC, Color.Red, penwitch / 2);
             }
+            dpen1.Dispose();
         }
 
         /// <summary>

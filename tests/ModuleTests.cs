@@ -122,6 +122,23 @@ public class ModuleTests
         }
     }
 
+    [Theory]
+    // 140 pixels long, so the first symbol starts at length 0.
+    [InlineData(new float[] { 10, 45, 80 })]
+    // The last point lies off the map and is dropped.
+    [InlineData(new float[] { 10, 50, 90, 120 })]
+    public void FrontDrawsOnlyAlongItsVisiblePoints(float[] lons)
+    {
+        using (Bitmap bm = new Bitmap(200, 200))
+        using (Graphics graphics = Graphics.FromImage(bm))
+        {
+            PointF[] pts = Array.ConvertAll(lons, lon => new PointF(lon, 50));
+            Symbol("RENVOFEN_MICAPS3_INTERACTIVE_LengFeng", pts, new Map(0, 100, 0, 100, 200, 200)).Draw(new GLGraphics(graphics), true);
+            Assert.True(Count(bm, Color.Blue, 90, 111) > 50);
+            Assert.Equal(0, Count(bm, Color.Blue, 0, 80));
+        }
+    }
+
     [Fact]
     public void SelectedHitsNearTheLineAndUnselectsOnAFarClick()
     {
