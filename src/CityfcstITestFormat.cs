@@ -55,7 +55,7 @@ namespace renvofen.micaps3
         /// Stops at the first missing image, so buttons registered before it stay added and later
         /// ones are skipped; both lists grow in step, one name per button.
         /// </summary>
-        public void RegisterSymbol(ArrayList addSymbolButtons, ArrayList addResisterNames)
+        public void RegisterSymbol(ArrayList addSymbolButtons, ArrayList addRegisterNames)
         {
             SymbolButton[] symbolButtons = new SymbolButton[totalSymbols];
             String[] filenames = new String[totalSymbols];
@@ -89,7 +89,7 @@ namespace renvofen.micaps3
                 symbolButtons[i].SizeMode = PictureBoxSizeMode.Zoom;
                 symbolButtons[i].Click += new EventHandler(SymbolButtonClick);
                 addSymbolButtons.Add(symbolButtons[i]);
-                addResisterNames.Add(registerNames[i]);
+                addRegisterNames.Add(registerNames[i]);
             }
         }
 
@@ -155,15 +155,15 @@ namespace renvofen.micaps3
                         // This is the perpendicular screen distance from the click to the
                         // segment's line, halved; with the limit of 5 below, a click within about
                         // 10 pixels of the line counts.
-                        float disToStart = (float)(Math.Abs((x - x_1) * (y_2 - y_1) - (y - y_1) * (x_2 - x_1)) / Math.Sqrt((x_2 - x_1) * (x_2 - x_1) + (y_2 - y_1) * (y_2 - y_1))
+                        float disToLine = (float)(Math.Abs((x - x_1) * (y_2 - y_1) - (y - y_1) * (x_2 - x_1)) / Math.Sqrt((x_2 - x_1) * (x_2 - x_1) + (y_2 - y_1) * (y_2 - y_1))
                             / (double)2);
 
                         //计算点击点在线段方向上的投影长度
-                        float disToEnd = (float)((x - x_1) * (x_2 - x_1) + (y - y_1) * (y_2 - y_1)) / (float)Math.Sqrt((x_2 - x_1) * (x_2 - x_1) + (y_2 - y_1) * (y_2 - y_1));
+                        float disAlongLine = (float)((x - x_1) * (x_2 - x_1) + (y - y_1) * (y_2 - y_1)) / (float)Math.Sqrt((x_2 - x_1) * (x_2 - x_1) + (y_2 - y_1) * (y_2 - y_1));
 
-                        float disOfArea = (float)Math.Sqrt((x_2 - x_1) * (x_2 - x_1) + (y_2 - y_1) * (y_2 - y_1));
+                        float disOfSegment = (float)Math.Sqrt((x_2 - x_1) * (x_2 - x_1) + (y_2 - y_1) * (y_2 - y_1));
                         //判断触碰到选中范围
-                        if (disToEnd > 0 && disToEnd < disOfArea && disToStart<5)
+                        if (disAlongLine > 0 && disAlongLine < disOfSegment && disToLine<5)
                         {
                             if (!selected)
                             {
@@ -496,7 +496,7 @@ int nJType;
             pen1.Dispose();
         }
 
-        private void draw_fill_trangle(GLGraphics pDC, PointF bpt1, PointF bpt2, int pi, int pj, Color cl)
+        private void draw_fill_triangle(GLGraphics pDC, PointF bpt1, PointF bpt2, int pi, int pj, Color cl)
         {
             double jiao;
             float len, pf1;
@@ -580,7 +580,7 @@ int nJType;
             int i;
             int front, tmp1;
             PointF pos, first, second;
-            PointF[] fontxy = new PointF[4];
+            PointF[] frontxy = new PointF[4];
             float a, t, len;
             float[] act = new float[2];
             Color rclr;
@@ -627,7 +627,7 @@ int nJType;
             }
 
             Pen dpen1 = new Pen(color, 2);
-            int penwitch = 2;
+            int penWidth = 2;
             // Symbols repeat every 140 units along the line: width act[1] 20, then gap act[0] 95
             // and so on, with the leftover length split to centre them. Example: length 500 gives
             // t 3 and starts at 40.
@@ -647,11 +647,11 @@ int nJType;
             len = len + act[1];
             tmp1 = find_pos(len, out pos);
             second = pos;
-            fontxy[0] = first;
-            fontxy[1] = second;
+            frontxy[0] = first;
+            frontxy[1] = second;
             if (nType == 10)
             {
-                DrawBaseLine(pDC, color, penwitch);		//!< 画锋的基线
+                DrawBaseLine(pDC, color, penWidth);		//!< 画锋的基线
             }
 
             i = 0;
@@ -666,10 +666,10 @@ int nJType;
                         break;
                     i = find_pos(len, out pos);
                 }
-                fontxy[2] = pos;
+                frontxy[2] = pos;
 
                 if (nType == 10)
-                    FrontMovePoint(fontxy, 3);
+                    FrontMovePoint(frontxy, 3);
 
                 switch (nType)
                 {
@@ -680,10 +680,10 @@ int nJType;
                         draw_fill_cir(pDC, first, second, tmp1, i, color);
                         break;
                     case 13:
-                        draw_fill_trangle(pDC, first, second, front, tmp1, color);
+                        draw_fill_triangle(pDC, first, second, front, tmp1, color);
                         first = second;
                         second = pos;
-                        draw_fill_trangle(pDC, first, second, tmp1, i, color);
+                        draw_fill_triangle(pDC, first, second, tmp1, i, color);
                         break;
                     case 15:
                         if (flag == 0)
@@ -694,14 +694,14 @@ int nJType;
                         first = pos;
                         // For type 15 the triangle runs from the third point back to the second,
                         // so it lies on the other side of the line from the bump.
-                        draw_fill_trangle(pDC, first, second, i, tmp1, color);
+                        draw_fill_triangle(pDC, first, second, i, tmp1, color);
                         break;
                     case 18:
                         if (flag == 0)
                             rclr = Color.Purple;
                         else
                             rclr = color;
-                        draw_fill_trangle(pDC, first, second, front, tmp1, color);
+                        draw_fill_triangle(pDC, first, second, front, tmp1, color);
                         first = second;
                         second = pos;
                         draw_fill_cir(pDC, first, second, tmp1, i, rclr);
@@ -730,9 +730,9 @@ int nJType;
             // For type 15 a thinner red line is laid over the blue base line.
             if (nType != 10)
             {
-                DrawBaseLine(pDC, color, penwitch);		//!< 画锋的基线
+                DrawBaseLine(pDC, color, penWidth);		//!< 画锋的基线
                 if (nType == 15)	//!< 冷暖锋基线（红）
-                    DrawBaseLine(pDC, Color.Red, penwitch / 2);
+                    DrawBaseLine(pDC, Color.Red, penWidth / 2);
             }
             dpen1.Dispose();
         }
@@ -746,8 +746,8 @@ int nJType;
         {
             //根据首尾坐标，坐标间距离，求移动问题，解决计算问题
 
-            PointF x;
-            PointF y;
+            PointF start;
+            PointF end;
             float dis;
             float m;
             float lx;
@@ -758,14 +758,14 @@ int nJType;
             m = -(ptxy[lx2 - 1].X - ptxy[0].X) / (ptxy[lx2 - 1].Y - ptxy[0].Y);
 
             lx = dis / (float)Math.Sqrt(1 + m * m);
-            x = ptxy[0];
-            y = ptxy[lx2 - 1];
+            start = ptxy[0];
+            end = ptxy[lx2 - 1];
 
             for (i = 0; i < lx2; i++)
             {
-                if (Math.Abs(y.Y - x.Y) < 1)
+                if (Math.Abs(end.Y - start.Y) < 1)
                 {
-                    if (y.X > x.X)
+                    if (end.X > start.X)
                     {
                         ptxy[i].X = ptxy[i].X;
                         ptxy[i].Y = ptxy[i].Y - dis;
@@ -778,7 +778,7 @@ int nJType;
                 }
                 else
                 {
-                    if (y.Y < x.Y)
+                    if (end.Y < start.Y)
                     {
                         ptxy[i].X = ptxy[i].X - lx;
                         ptxy[i].Y = ptxy[i].Y - m * lx;

@@ -28,7 +28,7 @@ namespace renvofen.micaps3
     /// </summary>
     public interface IInteractiveRegister
     {
-        void RegisterSymbol(ArrayList addSymbolButtons, ArrayList addResisterNames);
+        void RegisterSymbol(ArrayList addSymbolButtons, ArrayList addRegisterNames);
     }
 
     public class SymbolButton : PictureBox
