@@ -46,8 +46,7 @@ namespace renvofen.micaps3
 
         public override String TestFormatByHeader(String header)
         {
-            String back = "no";
-            return back;
+            return "no";
         }
 
 
@@ -111,9 +110,6 @@ namespace renvofen.micaps3
         {
             selected = false;
         }
-        ~C_CityLineSymbol()
-        {
-        }
 
         #region 成员函数
         public override bool Selected(GLGraphics canvas, float lon, float lat, float x, float y)
@@ -156,10 +152,10 @@ namespace renvofen.micaps3
                         // segment's line, halved; with the limit of 5 below, a click within about
                         // 10 pixels of the line counts.
                         float disToLine = (float)(Math.Abs((x - x_1) * (y_2 - y_1) - (y - y_1) * (x_2 - x_1)) / Math.Sqrt((x_2 - x_1) * (x_2 - x_1) + (y_2 - y_1) * (y_2 - y_1))
-                            / (double)2);
+                            / 2);
 
                         //计算点击点在线段方向上的投影长度
-                        float disAlongLine = (float)((x - x_1) * (x_2 - x_1) + (y - y_1) * (y_2 - y_1)) / (float)Math.Sqrt((x_2 - x_1) * (x_2 - x_1) + (y_2 - y_1) * (y_2 - y_1));
+                        float disAlongLine = ((x - x_1) * (x_2 - x_1) + (y - y_1) * (y_2 - y_1)) / (float)Math.Sqrt((x_2 - x_1) * (x_2 - x_1) + (y_2 - y_1) * (y_2 - y_1));
 
                         float disOfSegment = (float)Math.Sqrt((x_2 - x_1) * (x_2 - x_1) + (y_2 - y_1) * (y_2 - y_1));
                         //判断触碰到选中范围
@@ -196,7 +192,6 @@ namespace renvofen.micaps3
             Single y1 = 0;
             Single x2 = 0;
             Single y2 = 0;
-            System.Drawing.Drawing2D.Matrix m = new System.Drawing.Drawing2D.Matrix();
             // When drawing to the screen the canvas shift is set to the negative map shift and
             // restored at the end, so both branches must stay paired.
             if (!onMem)
@@ -287,7 +282,7 @@ namespace renvofen.micaps3
                 case "RENVOFEN_MICAPS3_INTERACTIVE_JingZhiFeng":
                     
                     pen.Width = 2;
-int nJType;
+                    int nJType;
                     Color jcolor;
                     if (!selected)
                     {
@@ -325,7 +320,6 @@ int nJType;
             }
 
             pen.Dispose();
-            m.Dispose();
             if (!onMem)
             {
                 g.ShiftX = map.ShiftX;
@@ -338,8 +332,7 @@ int nJType;
 
         private float distance(PointF p1, PointF p2)
         {
-            float dist = (float)Math.Sqrt(sqr(p1.X - p2.X) + sqr(p1.Y - p2.Y));
-            return dist;
+            return (float)Math.Sqrt(sqr(p1.X - p2.X) + sqr(p1.Y - p2.Y));
         }
 
         /// <summary>
@@ -391,8 +384,8 @@ int nJType;
 
             PointF cpt;
             cpt = new PointF();
-            cpt.X = ((float)(pts1.X + pts2.X) / 2);
-            cpt.Y = ((float)(pts1.Y + pts2.Y) / 2);
+            cpt.X = (pts1.X + pts2.X) / 2;
+            cpt.Y = (pts1.Y + pts2.Y) / 2;
             pts2.X = pts2.X - cpt.X;
             pts2.Y = pts2.Y - cpt.Y;
             if (pts2.X > 0 && pts2.Y > 0) itemp = 1;
@@ -419,7 +412,6 @@ int nJType;
             // Room for 100 points: one start, the line points, one end and 44 arc points, so the
             // line points between pi and pj must stay within about 54.
             PointF[] data = new PointF[100];
-            Pen pen1;
             Brushs brush1;
 
             len = distance(bpt1, bpt2);
@@ -438,7 +430,6 @@ int nJType;
                 case 8: jiao = 3.1415926; break;
             }
 
-            pen1 = new Pen(cl, 1);
             brush1 = new SolidBrushs(cl);
 
             data[0].X = bpt1.X;
@@ -469,16 +460,16 @@ int nJType;
             data[j].X = bpt2.X;
             data[j].Y = bpt2.Y;
             j++;
-            pf1 = (float)(bpt1.X + bpt2.X) / 2;
-            pf2 = (float)(bpt1.Y + bpt2.Y) / 2;
+            pf1 = (bpt1.X + bpt2.X) / 2;
+            pf2 = (bpt1.Y + bpt2.Y) / 2;
             // The half circle is 44 points stepped back by 0.07 radians from the angle plus 3.08,
             // about 3.08 radians of sweep in all, around the midpoint with radius half the chord.
             jiao += 3.08;
             for (i = 44; i > 0; i--)
             {
                 cir_t = (float)Math.Sin(jiao);
-                temp.X = (float)(pf1 - len / 2 * (float)Math.Cos(jiao));
-                temp.Y = (float)(pf2 - len / 2 * cir_t);
+                temp.X = pf1 - len / 2 * (float)Math.Cos(jiao);
+                temp.Y = pf2 - len / 2 * cir_t;
                 data[j].X = temp.X;
                 data[j].Y = temp.Y;
                 j++;
@@ -493,7 +484,6 @@ int nJType;
                 tems[i] = data[i];
 
             pDC.FillPolygon(brush1,tems);
-            pen1.Dispose();
         }
 
         private void draw_fill_triangle(GLGraphics pDC, PointF bpt1, PointF bpt2, int pi, int pj, Color cl)
@@ -508,7 +498,6 @@ int nJType;
             // about 36.
             PointF[] data = new PointF[40];
             
-            Pen pen1;
             Brushs brush1;
 
             len = distance(bpt1, bpt2);
@@ -526,7 +515,6 @@ int nJType;
                 case 8: jiao = 3.1415926; break;
             }
 
-            pen1 = new Pen(cl, 2);
             brush1 = new SolidBrushs(cl);
 
             data[0].X = bpt1.X;
@@ -560,8 +548,8 @@ int nJType;
             // to it.
             cir_t = (float)Math.Sin(jiao + 1.5707);
             pf1 = (float)Math.Cos(jiao + 1.5707);
-            data[j].X = (float)(bpt1.X + bpt2.X) / 2 - len / 2 * pf1;
-            data[j].Y = (float)(bpt1.Y + bpt2.Y) / 2 - len / 2 * cir_t;
+            data[j].X = (bpt1.X + bpt2.X) / 2 - len / 2 * pf1;
+            data[j].Y = (bpt1.Y + bpt2.Y) / 2 - len / 2 * cir_t;
             j++;
             data[j].X = data[0].X;
             data[j].Y = data[0].Y;
@@ -571,7 +559,6 @@ int nJType;
                 tems[i] = data[i];
 
             pDC.FillPolygon(brush1, tems);
-            pen1.Dispose();
         }
 
         private void DrawSymbolFC(GLGraphics pDC, int nType, PointF[] pdata, Color color, bool bSel, int flag)
@@ -592,7 +579,6 @@ int nJType;
             bez_i = pdata.Length - 1;
             PointF[] pts = (PointF[])data;
             int n = pts.Length;
-            bez_p = null;
             bez_p = new PointF[n];
 
             int nCount = 0;
@@ -626,7 +612,6 @@ int nJType;
                 return;
             }
 
-            Pen dpen1 = new Pen(color, 2);
             int penWidth = 2;
             // Symbols repeat every 140 units along the line: width act[1] 20, then gap act[0] 95
             // and so on, with the leftover length split to centre them. Example: length 500 gives
@@ -734,7 +719,6 @@ int nJType;
                 if (nType == 15)	//!< 冷暖锋基线（红）
                     DrawBaseLine(pDC, Color.Red, penWidth / 2);
             }
-            dpen1.Dispose();
         }
 
         /// <summary>
@@ -751,28 +735,25 @@ int nJType;
             float dis;
             float m;
             float lx;
-            int i, lx2;
+            int i;
 
-            lx2 = num;
             dis = 5;
-            m = -(ptxy[lx2 - 1].X - ptxy[0].X) / (ptxy[lx2 - 1].Y - ptxy[0].Y);
+            m = -(ptxy[num - 1].X - ptxy[0].X) / (ptxy[num - 1].Y - ptxy[0].Y);
 
             lx = dis / (float)Math.Sqrt(1 + m * m);
             start = ptxy[0];
-            end = ptxy[lx2 - 1];
+            end = ptxy[num - 1];
 
-            for (i = 0; i < lx2; i++)
+            for (i = 0; i < num; i++)
             {
                 if (Math.Abs(end.Y - start.Y) < 1)
                 {
                     if (end.X > start.X)
                     {
-                        ptxy[i].X = ptxy[i].X;
                         ptxy[i].Y = ptxy[i].Y - dis;
                     }
                     else
                     {
-                        ptxy[i].X = ptxy[i].X;
                         ptxy[i].Y = ptxy[i].Y + dis;
                     }
                 }
